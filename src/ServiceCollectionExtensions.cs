@@ -26,7 +26,9 @@ namespace GALREVAN.PersonalizationService.Business
             // reads fixed sections and never consults the request.
             if (defaultDbSettings != null && !string.IsNullOrWhiteSpace(defaultDbSettings.ConnectionString))
             {
-                services.AddDbContextPool<PersonalizationServiceDbContext>(
+                // Not pooled: a pooled context builds its options once, so the first request's
+                // application would fix the connection string for every later request.
+                services.AddDbContext<PersonalizationServiceDbContext>(
                     (serviceProvider, optionsBuilder) =>
                     {
                         string connectionString = defaultDbSettings.ConnectionString;
@@ -108,7 +110,7 @@ namespace GALREVAN.PersonalizationService.Business
             }
            
             // These are transient, so each resolution gets a new instance, while the database
-            // context itself comes from the pool.
+            // context is scoped, and comes from the pool only where the settings are fixed.
             services.AddTransient<IMyFavoriteService, MyFavoriteService>();
             services.AddTransient<ITodoTaskService, TodoTaskService>();
             services.AddTransient<IMyFilterService, MyFilterService>();

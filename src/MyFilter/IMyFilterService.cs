@@ -1,5 +1,4 @@
 using GALREVAN.Framework.Common;
-using GALREVAN.Framework.Common.Exceptions;
 using GALREVAN.PersonalizationService.Entities;
 using GALREVAN.PersonalizationService.Models.MyFilter;
 using System;
@@ -58,7 +57,7 @@ namespace GALREVAN.PersonalizationService.Business.MyFilter
         /// <param name="code">the code to check</param>
         /// <param name="id">but ignore for myFilter with Id. if client send myFilter with Id and actually we've record in DB</param>
         /// <param name="actorId"></param>
-        /// <returns>true if 'code' is existed in database for item that has different ID with id</returns>
+        /// <returns>true if no item with an ID other than id has 'code' in database</returns>
         Task<bool> IsCodeAvailable(Guid applicationId, string code, Guid? id, Guid actorId);
 
         /// <summary>

@@ -151,7 +151,7 @@ namespace GALREVAN.PersonalizationService.Business.TodoTask
             if (exist == null)
             {
                 // A missing task is reported as an ArgumentException with this message key.
-                throw new ArgumentException("MyFavoriteNotFound");
+                throw new ArgumentException(ITodoTaskService.Message_TodoTaskNotFound);
             }
 
             _dbContext.TodoTasks.Remove(exist);
