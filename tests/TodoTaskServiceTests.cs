@@ -50,7 +50,7 @@ public class TodoTaskServiceTests
             => (await Service().GetAllAsync(_app, query)).Items.Select(x => x.Name).ToArray();
 
         var query = new TodoTaskQueryModel();
-        Assert.Equal("write report", (await Names(query))[0]);
+        Assert.Equal(["write report", "call bob", "buy milk"], await Names(query));
         Assert.Equal((20, 1), (query.PageSize, query.CurrentPage));
         Assert.Equal(["call bob", "write report"], (await Names(new() { Labels = ["WORK", "none"] })).Order());
         Assert.Equal(["buy milk", "write report"], (await Names(new() { ListTextSearch = ["MILK", "quarterly"] })).Order());

@@ -87,16 +87,15 @@ namespace GALREVAN.PersonalizationService.Business.TodoTask
             //If no sort string, apply default sort
             var defaultOrderBy = string.Empty;
 
-            // The default or "-LastModifiedOnDate" sort is applied here, and GetPagedAsync then
-            // gets an empty sort string. Any other sort text is handed to GetPagedAsync unchanged.
+            // The default sort is "-LastModifiedOnDate". Any other sort text is handed to
+            // GetPagedAsync unchanged, which applies it after the pinned ordering below.
             if (string.IsNullOrWhiteSpace(q.Sort) ||
                 q.Sort.Equals("-LastModifiedOnDate"))
-                query = query.OrderByDescending(x => x.LastModifiedOnDate);
+                defaultOrderBy = "-LastModifiedOnDate";
             else
                 defaultOrderBy = q.Sort;
 
-            // This runs after the date ordering so that pinned tasks (true) sort ahead of unpinned
-            // ones.
+            // Pinned tasks (true) sort ahead of unpinned ones; the sort orders each group.
             query = query.OrderByDescending(x => x.IsPinned);
 
             var res = await query.GetPagedAsync(q.CurrentPage.Value, q.PageSize.Value, defaultOrderBy);
