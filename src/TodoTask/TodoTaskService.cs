@@ -85,15 +85,9 @@ namespace GALREVAN.PersonalizationService.Business.TodoTask
             }
 
             //If no sort string, apply default sort
-            var defaultOrderBy = string.Empty;
-
             // The default sort is "-LastModifiedOnDate". Any other sort text is handed to
             // GetPagedAsync unchanged, which applies it after the pinned ordering below.
-            if (string.IsNullOrWhiteSpace(q.Sort) ||
-                q.Sort.Equals("-LastModifiedOnDate"))
-                defaultOrderBy = "-LastModifiedOnDate";
-            else
-                defaultOrderBy = q.Sort;
+            var defaultOrderBy = string.IsNullOrWhiteSpace(q.Sort) ? "-LastModifiedOnDate" : q.Sort;
 
             // Pinned tasks (true) sort ahead of unpinned ones; the sort orders each group.
             query = query.OrderByDescending(x => x.IsPinned);
