@@ -22,7 +22,7 @@ public class MyFavoriteServiceTests
     [Fact]
     public async Task SaveInsertsThenUpdatesOnlyTheCopiedFields()
     {
-        var saved = await Service().SaveAsync(_app, new MyFavoriteEntity { Name = "docs", Description = "kept" }, _actor);
+        var saved = await Service().SaveAsync(_app, new MyFavoriteEntity { Name = "docs", Description = "old" }, _actor);
         Assert.NotEqual(Guid.Empty, saved.Id);
         var stored = await Service().FindAsync(_app, saved.Id);
         Assert.Equal((_app, _actor, _actor), (stored.ApplicationId, stored.CreatedByUserId, stored.LastModifiedByUserId));
@@ -31,7 +31,7 @@ public class MyFavoriteServiceTests
         var editor = Guid.NewGuid();
         await Service().SaveAsync(_app, new MyFavoriteEntity { Id = saved.Id, Name = "guide", Description = "new", LabelsObjs = ["work"] }, editor);
         var updated = await Service().FindAsync(_app, saved.Id);
-        Assert.Equal(("guide", "kept", "[\"work\"]"), (updated.Name, updated.Description, updated.LabelsJson));
+        Assert.Equal(("guide", "new", "[\"work\"]"), (updated.Name, updated.Description, updated.LabelsJson));
         Assert.Equal((_actor, editor, stored.CreatedOnDate), (updated.CreatedByUserId, updated.LastModifiedByUserId, updated.CreatedOnDate));
     }
 

@@ -222,10 +222,11 @@ namespace GALREVAN.PersonalizationService.Business.MyFavorite
             }
             else
             {
-                // Only the fields listed here are copied. Description, ApplicationId and the
-                // creation audit fields keep their stored values.
+                // Only the fields listed here are copied. ApplicationId and the creation audit
+                // fields keep their stored values.
                 exist.OwnerId = model.OwnerId;
                 exist.Name = model.Name;
+                exist.Description = model.Description;
                 exist.LinkUrl = model.LinkUrl;
                 exist.IsFavorite = model.IsFavorite;
                 exist.TagIcon = model.TagIcon;

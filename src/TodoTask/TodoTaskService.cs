@@ -160,7 +160,7 @@ namespace GALREVAN.PersonalizationService.Business.TodoTask
             var exists = await _dbContext.TodoTasks.Where(x=>x.ApplicationId==applicationId && ids.Contains(x.Id)).ToListAsync();
             if (exists == null)
             {
-                throw new ArgumentException("MyFavoriteNotFound");
+                throw new ArgumentException(ITodoTaskService.Message_TodoTaskNotFound);
             }
 
             _dbContext.TodoTasks.RemoveRange(exists);
