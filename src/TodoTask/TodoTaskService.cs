@@ -35,64 +35,64 @@ namespace GALREVAN.PersonalizationService.Business.TodoTask
         }
 
 
-        public virtual async Task<Pagination<TodoTaskEntity>> GetAllAsync(Guid applicationId, TodoTaskQueryModel q)
+        public virtual async Task<Pagination<TodoTaskEntity>> GetAllAsync(Guid applicationId, TodoTaskQueryModel queryModel)
         {
             // This fills in defaults on the caller's model: 20 per page, starting at page 1.
-            q.PageSize ??= 20;
-            q.CurrentPage ??= 1;
+            queryModel.PageSize ??= 20;
+            queryModel.CurrentPage ??= 1;
 
-            var query = _dbContext.TodoTasks.Where(q => q.ApplicationId == applicationId);
+            var query = _dbContext.TodoTasks.Where(x => x.ApplicationId == applicationId);
 
-            if (q.Labels != null && q.Labels.Any())
+            if (queryModel.Labels != null && queryModel.Labels.Any())
             {
                 // Each label adds an OR branch, so a task matches if any one label matches. The
                 // branches are only built for a non-empty list, so the filter never starts out
                 // with no branches.
                 var labelConditions = PredicateBuilder.New<TodoTaskEntity>();
-                foreach (var ts in q.Labels)
+                foreach (var label in queryModel.Labels)
                 {
                     // This is a case-insensitive substring test on the raw labels JSON text, not a
                     // match on whole label values.
-                    labelConditions = labelConditions.Or(x => x.LabelsJson.ToLower().Contains(ts.ToLower()));
+                    labelConditions = labelConditions.Or(x => x.LabelsJson.ToLower().Contains(label.ToLower()));
                 }
 
                 query = query.Where(labelConditions);
             }
 
-            if (q.ListTextSearch != null && q.ListTextSearch.Any())
+            if (queryModel.ListTextSearch != null && queryModel.ListTextSearch.Any())
             {
                 var textSearchConditions = PredicateBuilder.New<TodoTaskEntity>();
                 // The terms are ORed together, and each term may match either Name or Description.
-                foreach (var ts in q.ListTextSearch)
+                foreach (var term in queryModel.ListTextSearch)
                 {
                     textSearchConditions = textSearchConditions.Or(x =>
-                        x.Name.ToLower().Contains(ts.ToLower()) || x.Description.ToLower().Contains(ts.ToLower()));
+                        x.Name.ToLower().Contains(term.ToLower()) || x.Description.ToLower().Contains(term.ToLower()));
                 }
 
                 query = query.Where(textSearchConditions);
             }
 
-            if (!string.IsNullOrEmpty(q.FullTextSearch))
+            if (!string.IsNullOrEmpty(queryModel.FullTextSearch))
             {
                 query = query.Where(x =>
-                    x.Name.ToLower().Contains(q.FullTextSearch.ToLower()) || x.Description.ToLower().Contains(q.FullTextSearch.ToLower()));
+                    x.Name.ToLower().Contains(queryModel.FullTextSearch.ToLower()) || x.Description.ToLower().Contains(queryModel.FullTextSearch.ToLower()));
             }
 
             // Guid.Empty means "no owner filter", so tasks of every owner are returned.
-            if (q.OwnerId != Guid.Empty)
+            if (queryModel.OwnerId != Guid.Empty)
             {
-                query = query.Where(x => x.OwnerId.Equals(q.OwnerId));
+                query = query.Where(x => x.OwnerId.Equals(queryModel.OwnerId));
             }
 
             //If no sort string, apply default sort
             // The default sort is "-LastModifiedOnDate". Any other sort text is handed to
             // GetPagedAsync unchanged, which applies it after the pinned ordering below.
-            var defaultOrderBy = string.IsNullOrWhiteSpace(q.Sort) ? "-LastModifiedOnDate" : q.Sort;
+            var defaultOrderBy = string.IsNullOrWhiteSpace(queryModel.Sort) ? "-LastModifiedOnDate" : queryModel.Sort;
 
             // Pinned tasks (true) sort ahead of unpinned ones; the sort orders each group.
             query = query.OrderByDescending(x => x.IsPinned);
 
-            var res = await query.GetPagedAsync(q.CurrentPage.Value, q.PageSize.Value, defaultOrderBy);
+            var res = await query.GetPagedAsync(queryModel.CurrentPage.Value, queryModel.PageSize.Value, defaultOrderBy);
             return res;
         }
 
