@@ -87,13 +87,12 @@ namespace GALREVAN.PersonalizationService.Business.TodoTask
             //If no sort string, apply default sort
             // The default sort is "-LastModifiedOnDate". Any other sort text is handed to
             // GetPagedAsync unchanged, which applies it after the pinned ordering below.
-            var defaultOrderBy = string.IsNullOrWhiteSpace(queryModel.Sort) ? "-LastModifiedOnDate" : queryModel.Sort;
+            var sortOrder = string.IsNullOrWhiteSpace(queryModel.Sort) ? "-LastModifiedOnDate" : queryModel.Sort;
 
             // Pinned tasks (true) sort ahead of unpinned ones; the sort orders each group.
             query = query.OrderByDescending(x => x.IsPinned);
 
-            var res = await query.GetPagedAsync(queryModel.CurrentPage.Value, queryModel.PageSize.Value, defaultOrderBy);
-            return res;
+            return await query.GetPagedAsync(queryModel.CurrentPage.Value, queryModel.PageSize.Value, sortOrder);
         }
 
         public virtual async Task<TodoTaskEntity> SaveAsync(Guid applicationId, TodoTaskEntity model, Guid actorId)
