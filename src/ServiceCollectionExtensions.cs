@@ -86,24 +86,24 @@ namespace GALREVAN.PersonalizationService.Business
             }
             else
             {
-                var defaultDBSettings = configuration.GetSection("PersonalizationDbSettings").Get<PersonalizationDbSettings>();
+                var fixedDbSettings = configuration.GetSection("PersonalizationDbSettings").Get<PersonalizationDbSettings>();
                 // "PersonalizationDbSettings" takes precedence, and "DbSettings" is read only when
                 // it is absent or has a blank connection string.
-                if (defaultDBSettings == null || string.IsNullOrWhiteSpace(defaultDBSettings.ConnectionString))
+                if (fixedDbSettings == null || string.IsNullOrWhiteSpace(fixedDbSettings.ConnectionString))
                 {
-                    defaultDBSettings = configuration.GetSection("DbSettings").Get<PersonalizationDbSettings>();
+                    fixedDbSettings = configuration.GetSection("DbSettings").Get<PersonalizationDbSettings>();
                 }
 
                 services.AddDbContextPool<PersonalizationServiceDbContext>(
                     (serviceProvider, optionsBuilder) =>
                     {
-                        if (defaultDBSettings.DbType == "PostgresDatabase" ||defaultDBSettings.DbType == "Postgres")
+                        if (fixedDbSettings.DbType == "PostgresDatabase" ||fixedDbSettings.DbType == "Postgres")
                         {
-                            optionsBuilder.UseNpgsql(defaultDBSettings.ConnectionString, b => b.MigrationsAssembly("PostgresMigrationTools"));
+                            optionsBuilder.UseNpgsql(fixedDbSettings.ConnectionString, b => b.MigrationsAssembly("PostgresMigrationTools"));
                         }
                         else
                         {
-                            optionsBuilder.UseSqlServer(defaultDBSettings.ConnectionString);
+                            optionsBuilder.UseSqlServer(fixedDbSettings.ConnectionString);
                         }
                     }
                 );
